@@ -41,8 +41,8 @@ namespace ALREVEX.Log
             {
                 Directory.CreateDirectory(LogFolder);
             }
-            string logPath = String.Format("{0}\\{1}_{2}_{3}_{4}_{5}_{6}.txt", LogFolder, System.DateTime.Now.Year,System.DateTime.Now.Month, 
-                System.DateTime.Now.Day,System.DateTime.Now.Hour, System.DateTime.Now.Minute, System.DateTime.Now.Second);
+            string logPath = Path.Combine(LogFolder, String.Format("{0}_{1}_{2}_{3}_{4}_{5}.txt", System.DateTime.Now.Year,System.DateTime.Now.Month, 
+                System.DateTime.Now.Day,System.DateTime.Now.Hour, System.DateTime.Now.Minute, System.DateTime.Now.Second));
             try
             {
                 // The name changes each second, so Append only reuses a file created in that same
