@@ -9,7 +9,7 @@ namespace ALREVEX.Log
         public LogItem(string txt)
         {
             // The time is taken when the message is queued, not when it is written.
-            time = System.DateTime.Now;
+            time = System.DateTime.UtcNow;
             logTxt = txt;
         }
         public DateTime time;
@@ -62,6 +62,7 @@ namespace ALREVEX.Log
                 return false;
             }
             writeThread = new Thread(new ThreadStart(WriteThread));
+            writeThread.IsBackground = true;
             writeThread.Start();
             AddLog("***********************Begin****************************");
             bInit = true;
@@ -144,7 +145,7 @@ namespace ALREVEX.Log
 
                 if (ret == 0)
                 {
-                    sw.WriteLine(String.Format("{0}:{1}", DateTime.Now.ToString("u"),"退出日志线程成功"));
+                    sw.WriteLine(String.Format("{0}:{1}", DateTime.UtcNow.ToString("u"),"退出日志线程成功"));
                     // Leaving skips the Flush below; the final lines reach disk when UninitLog
                     // closes the writer.
                     break;
